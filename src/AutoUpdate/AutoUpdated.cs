@@ -131,8 +131,8 @@ namespace AutoUpdate
                 S3Mdir = clsinfo.outS3Mdir;
                 strS3MProcess = clsinfo.outstrS3MProcess;
 
-                AgasApiClouddir = clsinfo.outAgasApiClouddir;
-                strAgasApiCloudProcess = clsinfo.outstrAgasApiCloudProcess;
+                AgasApiClouddir = clsinfo.outGaldevioApiClouddir;
+                strAgasApiCloudProcess = clsinfo.outstrGaldevioApiCloudProcess;
                 strAgasApiCloudServiceName = "AgasApiCloud";
                 ServerMulTcp.path = resourceDownloadFolder;
                 tmrscan.Interval = 1000;

@@ -48,7 +48,7 @@ namespace AutoUpdate
 
         //*********************************************************
 
-        public void WriteToEventlog(string Description, string Comment, string flag, bool sqlinsert)
+        public void WriteToEventlog(string Description, string Comment, string flag, bool sqlinsert = false)
         {
             try
             {
