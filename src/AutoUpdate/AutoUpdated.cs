@@ -681,12 +681,12 @@ namespace AutoUpdate
             {
                 bcheckagas = false;
                 // check AGAS
-                bool cond0 = File.Exists(agasdir + @"\agas.exe");// kiểm tra sự tồn tại của file Agas
+                bool cond0 = File.Exists(agasdir + @"\Agas.exe");// kiểm tra sự tồn tại của file Agas
                 if (cond0)
                 {
-                    DateTime dt = File.GetLastWriteTime(agasdir + @"\agas.exe");// ngày sửa gần nhất của file Agas
+                    DateTime dt = File.GetLastWriteTime(agasdir + @"\Agas.exe");// ngày sửa gần nhất của file Agas
                     DateTime mydate =  dt;
-                    long fileSize = new FileInfo(agasdir + @"\agas.exe").Length;// kích thước file Agas
+                    long fileSize = new FileInfo(agasdir + @"\Agas.exe").Length;// kích thước file Agas
                     //Compare 2 files
                     bool cond1 = Convert.ToInt32(data[2]) - getAydate(mydate) > 3600;
                     if (cond1)
@@ -1103,7 +1103,7 @@ namespace AutoUpdate
                         Eventlog.WriteToEventlog("Run Agas Tools  ", "", uflag);
                     }
                 }
-                if (CompareTwoFileIsDifferrent(resourceDownloadFolderUnzip + @"\Agaslog\agas.aspx", agaslogdir + @"\agas.aspx"))
+                if (CompareTwoFileIsDifferrent(resourceDownloadFolderUnzip + @"\Agaslog\Agas.aspx", agaslogdir + @"\Agas.aspx"))
                 {
                     if (bCopyAgasLog())// copy file
                     {
