@@ -1288,7 +1288,7 @@ namespace AutoUpdate
                         }
                         else
                         {
-                            if (RollBack(updatedBaks))
+                            if (RollBack(updatedBaks, S3Mdir))
                             {
                                 if (IsServiceExits(strS3MProcess))
                                 {
@@ -1554,7 +1554,7 @@ namespace AutoUpdate
             return bresult;
         }
 
-        private bool RollBack(string strName)
+        private bool RollBack(string strName, string folder)
         {
             bool bresult;
             try
@@ -1564,9 +1564,9 @@ namespace AutoUpdate
                 {
                     if (updatedBak != "")
                     {
-                        if (File.Exists(S3Mdir + updatedBak))
+                        if (File.Exists(folder + updatedBak))
                         {
-                            Rename(S3Mdir + updatedBak, S3Mdir + updatedBak.Remove(updatedBak.Length - 4));
+                            Rename(folder + updatedBak, folder + updatedBak.Remove(updatedBak.Length - 4));
                         }
                         
                     }
@@ -1632,7 +1632,7 @@ namespace AutoUpdate
                         }
                         else
                         {
-                            if (RollBack(updatedBaks))
+                            if (RollBack(updatedBaks, AgasApiClouddir))
                             {
                                 if (IsServiceExits(strAgasApiCloudServiceName))
                                 {

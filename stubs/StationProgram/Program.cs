@@ -2,7 +2,8 @@
 // AutoSendMail.exe), not the real programs: one small program, copied under each of those names.
 // As Tools.exe it writes what AutoUpdate waits for: LogTools.txt beside itself, '|'-separated,
 // whose first field is empty on success and names the fault otherwise (here: no
-// Updated_AgasDb.sql beside it to apply). Under the other names it only reports that it ran.
+// Updated_AgasDb.sql beside it to apply). Under the other names it starts and ends; it prints
+// nothing, since its output would go to whatever started AutoUpdate.
 using System;
 using System.IO;
 using System.Reflection;
@@ -23,7 +24,6 @@ namespace StationProgram
                 string error = File.Exists(Path.Combine(folder, "Updated_AgasDb.sql")) ? "" : "Updated_AgasDb.sql not found";
                 File.WriteAllText(Path.Combine(folder, "LogTools.txt"), error + "|" + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));
             }
-            Console.WriteLine(name + " stand-in ran in " + folder);
         }
     }
 }
