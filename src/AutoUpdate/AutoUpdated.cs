@@ -2313,6 +2313,8 @@ namespace AutoUpdate
                             Eventlog.WriteToEventlog("AutoUpdated Remove From Startup", "", uflag);
                             try
                             {
+                                CalvaLor.Properties.Settings.Default.checkAU = false;
+                                CalvaLor.Properties.Settings.Default.Save();
                             }
                             catch (Exception)
                             {
@@ -2328,6 +2330,8 @@ namespace AutoUpdate
                                 Eventlog.WriteToEventlog("AutoSendMail Startup with windows-manual", "", uflag);
                                 try
                                 {
+                                    CalvaLor.Properties.Settings.Default.checkSM = true;
+                                    CalvaLor.Properties.Settings.Default.Save();
                                 }
                                 catch (Exception)
                                 {
@@ -2346,6 +2350,8 @@ namespace AutoUpdate
                             Eventlog.WriteToEventlog("AutoSendMail Remove From Startup-manual", "", uflag);
                             try
                             {
+                                CalvaLor.Properties.Settings.Default.checkSM = false;
+                                CalvaLor.Properties.Settings.Default.Save();
                             }
                             catch (Exception)
                             {
