@@ -15,7 +15,7 @@ namespace AutoUpdate.Tests
         // runs it, so the program is started through a link to mono named after it.
         static Process Start()
         {
-            Process.Start(new ProcessStartInfo("sh", "-c 'ln -f \"$(readlink -f \"$(command -v mono)\")\" AutoUpdate'") { UseShellExecute = false, WorkingDirectory = Station.Dir }).WaitForExit();
+            Process.Start(new ProcessStartInfo("sh", "-c 'm=$(readlink -f \"$(command -v mono)\"); ln -f \"$m\" AutoUpdate || cp \"$m\" AutoUpdate'") { UseShellExecute = false, WorkingDirectory = Station.Dir }).WaitForExit();
             return Process.Start(new ProcessStartInfo(Station.PathOf("AutoUpdate"), "AutoUpdate.exe") { UseShellExecute = false, WorkingDirectory = Station.Dir });
         }
 
