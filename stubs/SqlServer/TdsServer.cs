@@ -26,6 +26,7 @@ namespace SqlServerStub
         static readonly Regex InsertValues = new Regex(@"^\s*insert\s+into\s+(\w+)\s*\(([^)]*)\)\s*values\s*\((.*)\)\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
         readonly TcpListener listener;
+        readonly TextWriter log;
         readonly string configDb, logDb;
         readonly object gate = new object();
         readonly List<string> flagRows = new List<string> { "99" };
@@ -33,15 +34,17 @@ namespace SqlServerStub
 
         public static void Main(string[] args)
         {
-            TdsServer server = new TdsServer(int.Parse(args[0]), args[1], args[2]);
+            TdsServer server = new TdsServer(int.Parse(args[0]), args[1], args[2], Console.Out);
             server.Start();
             Console.WriteLine("SQL Server stand-in on 127.0.0.1:" + args[0] + " (Flag in " + args[1] + ", EventLog in " + args[2] + ")");
             Thread.Sleep(Timeout.Infinite);
         }
 
-        public TdsServer(int port, string configDb, string logDb)
+        /// <summary>Each statement and its effect is written to log.</summary>
+        public TdsServer(int port, string configDb, string logDb, TextWriter log)
         {
             listener = new TcpListener(IPAddress.Loopback, port);
+            this.log = TextWriter.Synchronized(log);
             this.configDb = configDb;
             this.logDb = logDb;
         }
@@ -166,7 +169,7 @@ namespace SqlServerStub
 
         void WriteLogin(BinaryWriter w, string db)
         {
-            Console.WriteLine("[" + db + "] login accepted");
+            log.WriteLine("[" + db + "] login accepted");
             byte[] name = Encoding.Unicode.GetBytes(db), master = Encoding.Unicode.GetBytes("master");
             w.Write((byte)0xE3);
             w.Write((ushort)(3 + name.Length + master.Length));
@@ -309,7 +312,7 @@ namespace SqlServerStub
                     WriteFlagRows(w);
                     count = 1;
                     cmd = 0xC1;
-                    Console.WriteLine("[" + db + "] " + sql + " -> '" + flagRows[0] + "'");
+                    log.WriteLine("[" + db + "] " + sql + " -> '" + flagRows[0] + "'");
                     return null;
                 }
                 if ((m = UpdateSet.Match(sql)).Success && IsTable(db, m.Groups[1].Value, configDb, "Flag") && Same(m.Groups[2].Value, "UpdatedProgress"))
@@ -319,7 +322,7 @@ namespace SqlServerStub
                     for (int i = 0; i < flagRows.Count; i++) flagRows[i] = value;
                     count = (ushort)flagRows.Count;
                     cmd = 0xC5;
-                    Console.WriteLine("[" + db + "] " + sql + " (" + m.Groups[3].Value + " = '" + value + "') -> " + count + " row(s)");
+                    log.WriteLine("[" + db + "] " + sql + " (" + m.Groups[3].Value + " = '" + value + "') -> " + count + " row(s)");
                     return null;
                 }
                 if ((m = InsertValues.Match(sql)).Success && IsTable(db, m.Groups[1].Value, logDb, "EventLog"))
@@ -352,11 +355,11 @@ namespace SqlServerStub
                     cmd = 0xC3;
                     List<string> shown = new List<string>();
                     foreach (KeyValuePair<string, object> cell in row) shown.Add(cell.Key + "=" + cell.Value);
-                    Console.WriteLine("[" + db + "] INSERT INTO EventLog -> " + string.Join(", ", shown.ToArray()));
+                    log.WriteLine("[" + db + "] INSERT INTO EventLog -> " + string.Join(", ", shown.ToArray()));
                     return null;
                 }
             }
-            Console.WriteLine("[" + db + "] refused: " + sql);
+            log.WriteLine("[" + db + "] refused: " + sql);
             return "The SQL Server stand-in does not run this statement in database '" + db + "': " + sql;
         }
 

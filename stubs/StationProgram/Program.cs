@@ -22,7 +22,11 @@ namespace StationProgram
             if (string.Equals(name, "Tools", StringComparison.OrdinalIgnoreCase))
             {
                 string error = File.Exists(Path.Combine(folder, "Updated_AgasDb.sql")) ? "" : "Updated_AgasDb.sql not found";
-                File.WriteAllText(Path.Combine(folder, "LogTools.txt"), error + "|" + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));
+                // Written aside, then moved in whole: AutoUpdate reads the log as soon as it appears.
+                string log = Path.Combine(folder, "LogTools.txt");
+                File.WriteAllText(log + ".tmp", error + "|" + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));
+                File.Delete(log);
+                File.Move(log + ".tmp", log);
             }
         }
     }

@@ -12,11 +12,14 @@ namespace AutoUpdate.Tests
         const string RunKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
 
         // Windows names a process after its exe; under Mono the name comes from the binary that
-        // runs it, so the program is started through a link to mono named after it.
+        // runs it, so the program is started through a link to mono named after it. Its output is
+        // kept off the test runner's own.
         static Process Start()
         {
             Process.Start(new ProcessStartInfo("sh", "-c 'm=$(readlink -f \"$(command -v mono)\"); ln -f \"$m\" AutoUpdate || cp \"$m\" AutoUpdate'") { UseShellExecute = false, WorkingDirectory = Station.Dir }).WaitForExit();
-            return Process.Start(new ProcessStartInfo(Station.PathOf("AutoUpdate"), "AutoUpdate.exe") { UseShellExecute = false, WorkingDirectory = Station.Dir });
+            Process program = Process.Start(new ProcessStartInfo(Station.PathOf("AutoUpdate"), "AutoUpdate.exe") { UseShellExecute = false, WorkingDirectory = Station.Dir, RedirectStandardOutput = true });
+            program.BeginOutputReadLine();
+            return program;
         }
 
         [Fact]

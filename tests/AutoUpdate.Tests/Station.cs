@@ -44,7 +44,7 @@ namespace AutoUpdate.Tests
             if (sql == null)
             {
                 ClsAppInfo info = new ClsAppInfo();
-                sql = new SqlServerStub.TdsServer(int.Parse(info.outSrvname.Split(',')[1]), info.outstrDatabaseConfig, info.outstrDatbaseLog);
+                sql = new SqlServerStub.TdsServer(int.Parse(info.outSrvname.Split(',')[1]), info.outstrDatabaseConfig, info.outstrDatbaseLog, TextWriter.Null);
                 sql.Start();
             }
             return sql;
