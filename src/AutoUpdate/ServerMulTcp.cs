@@ -12,6 +12,7 @@ namespace AutoUpdate
 {
     class ServerMulTcp
     {
+        [ThreadStatic]
         public static string MessageCurrent = "";
         public static bool receiveFromEgas = false;
         private IPEndPoint endIP;
@@ -21,6 +22,7 @@ namespace AutoUpdate
         private ClsAppInfo clsInfo = new ClsAppInfo();
         private ClsEventLog Eventlog = new ClsEventLog();
         private ErrorLogger Errorlog = new ErrorLogger();
+        [ThreadStatic]
         private static string fName;
 
         public static string outfNameRcvEgas
@@ -105,6 +107,11 @@ namespace AutoUpdate
                         filename = dataRev.ToArray(); // xuất byte
                         
                         int filesize = filename.Length;
+                        if (rec > 0 && (filesize < 8 || filesize < 8 + BitConverter.ToInt32(filename, 0))
+                            && DateTime.UtcNow.Subtract(timeStart).TotalMilliseconds <= 35000)
+                        {
+                            continue; // the name header has not all arrived yet
+                        }
 
                         bool receiveOK = true;
                         int lenName = BitConverter.ToInt32(filename, 0);  // xác định len file name
@@ -146,9 +153,9 @@ namespace AutoUpdate
                                 {
                                     if (CopyFile(path + fName, clsInfo.outresourceDownloadHandle))
                                     {
-                                        if (deletefile(clsInfo.outresourceDownloadHandle + clsInfo.outstrFileUpdated))
+                                        if (deletefile(clsInfo.outresourceDownloadHandle + clsInfo.outstrFileUpdated)
+                                            && Rename(clsInfo.outresourceDownloadHandle + fName, clsInfo.outresourceDownloadHandle + clsInfo.outstrFileUpdated))
                                         {
-                                            Rename(clsInfo.outresourceDownloadHandle + fName, clsInfo.outresourceDownloadHandle + clsInfo.outstrFileUpdated);
                                             MessageCurrent = "RECEIVED";
                                             receiveFromEgas = true;
                                             Eventlog.WriteToEventlog("Receive File Update from Egas Success", "tcp", "", false);

@@ -63,6 +63,18 @@ namespace AutoUpdate.Tests
             Assert.True(Station.Get<bool>(window, "startupdated"));
         }
 
+        [Fact]
+        public void PackageThatCannotBeStagedIsAnsweredFail()
+        {
+            Station.Reset();
+            Station.NewWindow();
+            ClsAppInfo info = new ClsAppInfo();
+            Directory.CreateDirectory(Station.PathOf("GaldevioDownloads/AutoHandle/" + info.outstrFileUpdated));
+
+            Assert.Equal("FAIL", Send(info.outstrFileDownload, Station.Package("Agas/Agas.exe")));
+            Assert.False(ServerMulTcp.receiveFromEgas);
+        }
+
         [Theory]
         [InlineData(@"..\escaped.zip")]
         [InlineData("a/escaped.zip")]
