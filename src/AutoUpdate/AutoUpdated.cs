@@ -359,7 +359,7 @@ namespace AutoUpdate
                                         }
                                     }
                                     strFlagUpdated = "";
-                                    if (b_ChopheptatAgas || IsProcessOpen("Agas") != true)
+                                    if (warmupdateprogress == "3" && (b_ChopheptatAgas || IsProcessOpen("Agas") != true))
                                     {
                                         Eventlog.WriteToEventlog("Tien hanh cap nhat", "-Cho phep tat Agas -Agas was power off", uflag);
                                         lblinfo.Text = @"Cho phep tat Agas";

@@ -60,6 +60,22 @@ namespace AutoUpdate.Tests
         }
 
         [Fact]
+        public void IdlePumpsStartOneColdUpdate()
+        {
+            Station.Reset();
+            Station.Flag = "99";
+            Station.Install("Agas/Agas.exe", "old Agas");
+            AutoUpdated window = Unzipped("Agas/Agas.exe", "Agas/Tools.exe", "Agas/Updated_AgasDb.sql");
+            Station.Set(window, "warmupdateprogress", "3");
+            File.WriteAllText(Station.PathOf("Agas/TankPumpInventory/Files/updatedprogress.txt"), "59");
+
+            Tick(window, 100);
+
+            Station.WaitFor(() => Station.EventLogText().Contains("Da xong cap nhat"), 120);
+            Assert.Single(Station.EventLogText().Split('\n'), line => line.Contains("Tien hanh cap nhat"));
+        }
+
+        [Fact]
         public void ColdUpdateRunsToolsThenReplacesAndStartsAgas()
         {
             Station.Reset();
