@@ -489,7 +489,7 @@ namespace AutoUpdate
         /// </summary>
         private bool killprocess(string processname)//"firefox"
         {
-            bresultkillprocess = true;
+            bool bresultkillprocess = true;
             try
             {
                 Process[] p = Process.GetProcessesByName(processname);
@@ -511,7 +511,7 @@ namespace AutoUpdate
         /// </summary>
         private bool IsProcessOpen(string name)
         {
-            bResultIsProcessOpen = false;
+            bool bResultIsProcessOpen = false;
             try
             {
                 foreach (Process clsProcess in Process.GetProcesses())
@@ -598,6 +598,7 @@ namespace AutoUpdate
         }
         private bool Writetxt(string paths, string value)
         {
+            bool result;
             try
             {
                 result = true;
@@ -1227,6 +1228,7 @@ namespace AutoUpdate
                     }
                     else
                     {
+                        strFlagUpdated = "9";
                         if (SetFlagUpdatedProgress("97")) { }//dang cap nhat
                         if (Writetxt(updateprogresstxtpath, "97")) { }//dang cap nhat
                     }
@@ -1690,7 +1692,7 @@ namespace AutoUpdate
         }
         private bool bRunexe(string spaths)
         {
-            bResultRunexe = true;
+            bool bResultRunexe = true;
             try
             {
                 if (File.Exists(spaths))
@@ -1771,6 +1773,7 @@ namespace AutoUpdate
         }
         private bool SetFlagUpdatedProgress(string value)
         {
+            bool bresult;
             SqlConnection myConnection = new SqlConnection("user id = " + uid +
                                                       ";password = " + pwd + ";server=" + Srvname +
                                                        ";Trusted_Connection=yes;database=" + strdatabaseconfig + ";connection timeout=30");
@@ -1795,6 +1798,7 @@ namespace AutoUpdate
         }
         private string ReadFlagUpdatedProgress()
         {
+            string strReadFlagUpdatedProgress = "";
             SqlConnection myConnection = new SqlConnection("user id = " + uid +
                                                       ";password = " + pwd + ";server=" + Srvname +
                                                        ";Trusted_Connection=yes;database=" + strdatabaseconfig + ";connection timeout=30");
@@ -1832,7 +1836,7 @@ namespace AutoUpdate
         /// </summary>
         private int getAydate(DateTime calDate)
         {
-            lresult = 0;
+            int lresult = 0;
             string strCalDate = calDate.ToString("yyyy/MM/dd HH:mm:ss");
 
             try
@@ -1851,9 +1855,9 @@ namespace AutoUpdate
         /// </summary>
         private bool CompareTwoFileIsDifferrent(string filemoi, string filecu)
         {
+            bool bresult = false;
             try
             {
-                bresult = false;
                 if (File.Exists(filemoi) && File.Exists(filecu))
                 {
                     DateTime dt = File.GetLastWriteTime(filemoi);//  ngày sủa file mới
@@ -2121,6 +2125,7 @@ namespace AutoUpdate
             {
                 rkApp = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
                 rkApp.SetValue(AppTitle, AppPath);
+                rkApp.Close();
                 result = true;
             }
             catch (Exception)
@@ -2129,6 +2134,7 @@ namespace AutoUpdate
                 {
                     rkApp = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
                     rkApp.SetValue(AppTitle, AppPath);
+                    rkApp.Close();
                     result = true;
                 }
                 catch (Exception)
@@ -2160,6 +2166,7 @@ namespace AutoUpdate
                         rkApp.DeleteValue(AppTitle);
                     }
                 }
+                rkApp.Close();
                 ss = true;
             }
             catch (Exception)
@@ -2178,6 +2185,7 @@ namespace AutoUpdate
                             rkApp.DeleteValue(AppTitle);
                         }
                     }
+                    rkApp.Close();
                     ss = true;
                 }
                 catch (Exception)

@@ -111,12 +111,11 @@ namespace AutoUpdate
                             break;
                     }
                 }
-                // Close is skipped when Read throws, so the reader stays open after a malformed
-                // file.
                 myReader1.Close();
             }
             catch
             {
+                myReader1.Close();
             }
         }
 

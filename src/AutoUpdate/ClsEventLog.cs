@@ -89,9 +89,10 @@ namespace AutoUpdate
 
         private void SqlInsert(string Description, string Comment, string flag)
         {
+            SqlConnection myConnection = null;
             try
             {
-                SqlConnection myConnection = new SqlConnection("user id = " + strUid +
+                myConnection = new SqlConnection("user id = " + strUid +
                                                     ";" + "password = " + strPwd + ";" +
                                                     "server=" + strSqlServer + ";" +
                                                     "Trusted_Connection=yes;" +
@@ -115,6 +116,7 @@ namespace AutoUpdate
             }
             catch
             {
+                if (myConnection != null) myConnection.Close();
             }
         }
 
@@ -122,7 +124,7 @@ namespace AutoUpdate
 
         private int getAydate(System.DateTime calDate)
         {
-            lresult = 0;
+            int lresult = 0;
             string Tmpstr1 = calDate.ToString("yyyy/MM/dd HH:mm:ss");
 
             try

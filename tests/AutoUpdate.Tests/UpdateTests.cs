@@ -139,6 +139,7 @@ namespace AutoUpdate.Tests
             run.DeleteValue("AutoSendMail", false);
 
             Assert.Equal(true, Station.Call(window, "bColdEmailUpdate"));
+            run = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
 
             Assert.Equal(StandIn, File.ReadAllBytes(Station.PathOf("AutoSendMail/AutoSendMail.exe")));
             Assert.True(File.Exists(Station.PathOf("AutoSendMail/AutoSendMail.config")));

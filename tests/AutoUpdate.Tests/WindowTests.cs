@@ -87,6 +87,7 @@ namespace AutoUpdate.Tests
                 Station.Get<CheckBox>(window, "checkStartAutoSendMail").Checked = !calvaLor;
                 Answer("OK");
                 Click(window, "Confirm_Click");
+                run = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
 
                 Assert.Equal(calvaLor, run.GetValue(Application.ProductName) != null);
                 Assert.Equal(!calvaLor, run.GetValue("AutoSendMail") != null);
