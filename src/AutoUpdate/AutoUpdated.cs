@@ -42,11 +42,9 @@ namespace AutoUpdate
 
         bool bresult;
         bool bResultIsProcessOpen = false;
-        bool bResultRunexe;
         bool bresultCopyAgasLog;
         bool bcheckagas;
         bool startupdated;
-        bool result;
         bool UnzipResult;
         bool startApp;
         bool bResultColdUpdate;
@@ -59,7 +57,6 @@ namespace AutoUpdate
         bool startEmailUpdated;
         bool bcheckProcessAgasEnd;
         long indextimer;
-        int lresult;
         string Srvname;
         string uid;
         string pwd;
@@ -77,7 +74,6 @@ namespace AutoUpdate
         /// đường dẫn file cho phép cập nhật WarmUpdate
         /// </summary>
         string warmupdateprogress;
-        string strReadFlagUpdatedProgress;
         string strFlagUpdated;
         /// <summary>
         /// 1: Ftp; 2: Tcp

@@ -20,7 +20,6 @@ namespace AutoUpdate
         string strSqlServer;
         string strDatabaselog;
         string prevlog;
-        int lresult;
         /// <summary>
         /// Each instance builds its own ClsAppInfo and so reads both settings files again.
         /// </summary>
