@@ -678,18 +678,14 @@ namespace AutoUpdate
             {
                 bcheckagas = false;
                 // check AGAS
-                bool cond0 = File.Exists(agasdir + @"\Agas.exe");// kiểm tra sự tồn tại của file Agas
-                if (cond0)
+                if (File.Exists(agasdir + @"\Agas.exe"))// kiểm tra sự tồn tại của file Agas
                 {
                     DateTime dt = File.GetLastWriteTime(agasdir + @"\Agas.exe");// ngày sửa gần nhất của file Agas
-                    DateTime mydate =  dt;
                     long fileSize = new FileInfo(agasdir + @"\Agas.exe").Length;// kích thước file Agas
                     //Compare 2 files
-                    bool cond1 = Convert.ToInt32(data[2]) - getAydate(mydate) > 3600;
-                    if (cond1)
+                    if (Convert.ToInt32(data[2]) - getAydate(dt) > 3600)
                     {
-                        bool cond2 = !(fileSize == Convert.ToInt64(data[3]));
-                        if (cond2)
+                        if (!(fileSize == Convert.ToInt64(data[3])))
                         {
                             bcheckagas = true;
                             Eventlog.WriteToEventlog("Co file Agas moi", "", uflag);
@@ -711,21 +707,16 @@ namespace AutoUpdate
                     bcheckagas = true;
                 }
                 //check Tools
-                bool cond3 = !bcheckagas;
-                if (cond3)
+                if (!bcheckagas)
                 {
-                    bool cond4 = File.Exists(agasdir + @"\Tools.exe");// kiểm tra sự tồn tại của file Tools
-                    if (cond4)
+                    if (File.Exists(agasdir + @"\Tools.exe"))// kiểm tra sự tồn tại của file Tools
                     {
                         DateTime dt = File.GetLastWriteTime(agasdir + @"\Tools.exe");// ngày sửa gần nhất của file Tools
-                        DateTime mydate =dt;
                         long fileSize = new FileInfo(agasdir + @"\Tools.exe").Length;// kích thước file Tools
                         //Compare 2 files
-                        bool cond5 = Convert.ToInt32(data[4]) - getAydate(mydate) > 3600;
-                        if (cond5)
+                        if (Convert.ToInt32(data[4]) - getAydate(dt) > 3600)
                         {
-                            bool cond6 = !(fileSize == Convert.ToInt64(data[5]));
-                            if (cond6)
+                            if (!(fileSize == Convert.ToInt64(data[5])))
                             {
                                 bcheckagas = true;
                                 Eventlog.WriteToEventlog("Co file AgasTools updated", "", uflag);
@@ -739,21 +730,16 @@ namespace AutoUpdate
                     }
                 }
                 //check file Agas.aspx
-                bool cond7 = !bcheckagas;
-                if (cond7)
+                if (!bcheckagas)
                 {
-                    bool cond8 = File.Exists(agaslogdir + @"\Agas.aspx");// kiểm tra sự tồn tại của file agaslogdir
-                    if (cond8)
+                    if (File.Exists(agaslogdir + @"\Agas.aspx"))// kiểm tra sự tồn tại của file agaslogdir
                     {
                         DateTime dt = File.GetLastWriteTime(agaslogdir + @"\Agas.aspx");// ngày sửa gần nhất của file agaslogdir
-                        DateTime mydate = dt;
                         long fileSize = new FileInfo(agaslogdir + @"\Agas.aspx").Length;// kích thước file agaslogdir
                         //Compare 2 files
-                        bool cond9 = Convert.ToInt32(data[6]) - getAydate(mydate) > 3600;
-                        if (cond9)
+                        if (Convert.ToInt32(data[6]) - getAydate(dt) > 3600)
                         {
-                            bool cond10 = !(fileSize == Convert.ToInt64(data[7]));
-                            if (cond10)
+                            if (!(fileSize == Convert.ToInt64(data[7])))
                             {
                                 bcheckagas = true;
                                 Eventlog.WriteToEventlog("Co file AgasAspx updated", "", uflag);
@@ -765,7 +751,7 @@ namespace AutoUpdate
                     {
                         bcheckagas = true;
                     }
-                }// end cond7
+                }
             }
             catch (Exception ex)
             {
@@ -1396,7 +1382,7 @@ namespace AutoUpdate
         }
         private string CompareFileUpdated(string folderPath, string downloadPath)
         {
-            string strltechtablescript = "";
+            string strNameUpdated = "";
             try
             {
                 if (Directory.Exists(folderPath))
@@ -1407,25 +1393,23 @@ namespace AutoUpdate
                     {
                         if (folderTable.ContainsKey(entry.Key))
                         {
-                            string[] itemInfor = new string[2];
-                            string[] folderInfor = new string[2];
-                            itemInfor = entry.Value.ToString().Split('|');
-                            folderInfor = folderTable[entry.Key].ToString().Split('|');
+                            string[] itemInfor = entry.Value.ToString().Split('|');
+                            string[] folderInfor = folderTable[entry.Key].ToString().Split('|');
 
                             if ((itemInfor[0] != folderInfor[0]) || (itemInfor[1] != folderInfor[1]))
                             {
-                                strltechtablescript += entry.Key + @"|";
+                                strNameUpdated += entry.Key + @"|";
                             }
                         }
                         else
                         {
-                            strltechtablescript += entry.Key + @"|";
+                            strNameUpdated += entry.Key + @"|";
                         }
                     }
                 }
             }
             catch { }
-            return strltechtablescript;
+            return strNameUpdated;
         }
         private Hashtable FileInFolderInformation(string paths)
         {
@@ -1724,7 +1708,7 @@ namespace AutoUpdate
                     if (readText != null)
                     {
                         string[] value = readText.Split('|');
-                        strFtpuser = FromHexString_2(value[9]); ;// ftp user
+                        strFtpuser = FromHexString_2(value[9]);// ftp user
                         strFtppass =  FromHexString_2(value[10]);// ftp pass
                     }
                 }
@@ -1857,13 +1841,11 @@ namespace AutoUpdate
                 if (File.Exists(filemoi) && File.Exists(filecu))
                 {
                     DateTime dt = File.GetLastWriteTime(filemoi);//  ngày sủa file mới
-                    DateTime mydate =dt;
                     long fileSize = new FileInfo(filemoi).Length;//kích thước file mơi
                     DateTime dtcu = File.GetLastWriteTime(filecu);//  ngày sủa file cũ
-                    DateTime mydate1 = dtcu;
                     long fileSize1 = new FileInfo(filecu).Length;//kích thước file cũ
                     //Compare 2 files
-                    if (getAydate(mydate) - getAydate(mydate1) > 3600)
+                    if (getAydate(dt) - getAydate(dtcu) > 3600)
                     {
                         if (!(fileSize == fileSize1))
                         {
@@ -1929,9 +1911,9 @@ namespace AutoUpdate
                             lblinfo.Text = "Have updated file";
                             if (!Directory.Exists(resourceDownloadFolder)) Directory.CreateDirectory(resourceDownloadFolder);
                             if (delefileinfolder(resourceDownloadFolder)) { }//delete old file in AutoUpdate_resource
-                            Eventlog.WriteToEventlog("Downloading file " + info[0].ToString() + info[1].ToString(), "", uflag);
-                            lblinfo.Text = @"Downloading file " + info[0].ToString() + info[1].ToString();
-                            filenamedownload = downloadfile(info[0].ToString(), info[1].ToString(), resourceDownloadFolder);// download new file update in Autoupdate.txt
+                            Eventlog.WriteToEventlog("Downloading file " + info[0] + info[1], "", uflag);
+                            lblinfo.Text = @"Downloading file " + info[0] + info[1];
+                            filenamedownload = downloadfile(info[0], info[1], resourceDownloadFolder);// download new file update in Autoupdate.txt
                         }
                     }
 
@@ -1940,8 +1922,8 @@ namespace AutoUpdate
                 {
                     if (filenamedownload == info[1])// info[1] la ten file AgasAutoUpdated.zip
                     {
-                        Eventlog.WriteToEventlog("Downloaded file " + info[1].ToString(), " done ", uflag);
-                        lblinfo.Text = "Downloaded file " + info[1].ToString() + " done ";
+                        Eventlog.WriteToEventlog("Downloaded file " + info[1], " done ", uflag);
+                        lblinfo.Text = "Downloaded file " + info[1] + " done ";
                         if (File.Exists(resourceDownloadFolder + "\\" + info[1]))
                         {
                             if (!Directory.Exists(resourceDownloadFolderUnzip)) Directory.CreateDirectory(resourceDownloadFolderUnzip);
