@@ -18,7 +18,6 @@ namespace AutoUpdate
         private IPEndPoint endIP;
         private Socket sock; 
         public static string path;
-        public static int a;
         private ClsAppInfo clsInfo = new ClsAppInfo();
         private ClsEventLog Eventlog = new ClsEventLog();
         private ErrorLogger Errorlog = new ErrorLogger();
@@ -68,7 +67,7 @@ namespace AutoUpdate
                     clientSocket.SendTimeout = 10000;
                     clientSocket.ReceiveTimeout = 10000;
 
-                    Thread clientThread = new Thread(new ParameterizedThreadStart(HandleDeivce));
+                    Thread clientThread = new Thread(new ParameterizedThreadStart(HandleDevice));
                     clientThread.Start(clientSocket);
                 }
             }
@@ -78,7 +77,7 @@ namespace AutoUpdate
             }
         }
 
-        public void HandleDeivce(Object obj)
+        public void HandleDevice(Object obj)
         {
             Socket clientSocket = (Socket)obj;
             try
@@ -88,7 +87,7 @@ namespace AutoUpdate
                 byte[] buffer = new byte[5120000];
 
                 List<byte> dataRev = new List<byte>();
-                byte[] filename;
+                byte[] received;
                 bool doneRev = false;
                 DateTime timeStart = DateTime.UtcNow;
 
@@ -104,22 +103,22 @@ namespace AutoUpdate
                         Array.Copy(buffer, dataTemp, rec);
 
                         dataRev.AddRange(dataTemp); //add mảng cần lấy vào đây
-                        filename = dataRev.ToArray(); // xuất byte
+                        received = dataRev.ToArray(); // xuất byte
                         
-                        int filesize = filename.Length;
-                        if (rec > 0 && (filesize < 8 || filesize < 8 + BitConverter.ToInt32(filename, 0))
+                        int receivedSize = received.Length;
+                        if (rec > 0 && (receivedSize < 8 || receivedSize < 8 + BitConverter.ToInt32(received, 0))
                             && DateTime.UtcNow.Subtract(timeStart).TotalMilliseconds <= 35000)
                         {
                             continue; // the name header has not all arrived yet
                         }
 
                         bool receiveOK = true;
-                        int lenName = BitConverter.ToInt32(filename, 0);  // xác định len file name
-                        fName = Encoding.ASCII.GetString(filename, 4, lenName);
-                        int lenData = BitConverter.ToInt32(filename, 4 + lenName);  //xác đinh size file total
+                        int lenName = BitConverter.ToInt32(received, 0);  // xác định len file name
+                        fName = Encoding.ASCII.GetString(received, 4, lenName);
+                        int lenData = BitConverter.ToInt32(received, 4 + lenName);  //xác đinh size file total
                        
      
-                        if (lenData == (filesize - 4 - lenName - 4))
+                        if (lenData == (receivedSize - 4 - lenName - 4))
                         {
                             doneRev = true;
 
@@ -147,7 +146,7 @@ namespace AutoUpdate
                             if (receiveOK == true)
                             {
                                 writer = new BinaryWriter(File.Open(path + "/" + fName, FileMode.Append));
-                                writer.Write(filename, 4 + lenName + 4, lenData);  //sau 4+ lenName+ 4 sẽ là data
+                                writer.Write(received, 4 + lenName + 4, lenData);  //sau 4+ lenName+ 4 sẽ là data
                                 writer.Close();
                                 if(fName == clsInfo.outstrFileDownload)
                                 {
@@ -288,7 +287,7 @@ namespace AutoUpdate
             {
                 if (File.Exists(path1) && Directory.Exists(path2))
                 {
-                    File.Copy(path1, path1.Replace(path1, path2 + Path.GetFileName(path1)), true);
+                    File.Copy(path1, path2 + Path.GetFileName(path1), true);
                 }
             }
             catch (Exception ex)
