@@ -89,33 +89,33 @@ namespace AutoUpdate
         private void ReadDatabaseInfo()
         {
             // The path is fixed at the drive root and does not depend on the startup folder.
-            XmlTextReader myReader1 = new XmlTextReader("C:\\init.xml");
+            XmlTextReader myReader = new XmlTextReader("C:\\init.xml");
             // With no resolver, external entities and DTD references in the file are not fetched.
-            myReader1.XmlResolver = null;
+            myReader.XmlResolver = null;
             try
             {
-                while (myReader1.Read())
+                while (myReader.Read())
                 {
-                    switch (myReader1.Name)
+                    switch (myReader.Name)
                     {
                         case "DataInfo":
                             // The closing tag has the same Name, so this check keeps an end
                             // element from calling GetAttribute.
-                            if (myReader1.NodeType != XmlNodeType.Element) break;
+                            if (myReader.NodeType != XmlNodeType.Element) break;
                             // Attributes are taken by position, not by name: the first is the
                             // server, the second the password, the third the user id. Reordering
                             // them in the file swaps the values.
-                            Srvname = myReader1.GetAttribute(0);
-                            pwd = myReader1.GetAttribute(1);
-                            uid = myReader1.GetAttribute(2);
+                            Srvname = myReader.GetAttribute(0);
+                            pwd = myReader.GetAttribute(1);
+                            uid = myReader.GetAttribute(2);
                             break;
                     }
                 }
-                myReader1.Close();
+                myReader.Close();
             }
             catch
             {
-                myReader1.Close();
+                myReader.Close();
             }
         }
 

@@ -100,7 +100,6 @@ namespace AutoUpdate
                 myConnection.Open();
                 // The Time column takes the server clock, while AYDate takes this machine's clock.
                 int aydate = getAydate(DateTime.Now);
-                DateTime m_Date = DateTime.Now;
                 // Id is always '3' and Status always 1 for rows written from here.
                 string sql = "INSERT INTO EventLog(Id,Time,Description,Flag,AYDate,Status)" +
                              "VALUES ('3',getdate(),@Description,@Flag,@AYDate," + 1 + " )";
@@ -124,19 +123,19 @@ namespace AutoUpdate
         private int getAydate(System.DateTime calDate)
         {
             int lresult = 0;
-            string Tmpstr1 = calDate.ToString("yyyy/MM/dd HH:mm:ss");
+            string strCalDate = calDate.ToString("yyyy/MM/dd HH:mm:ss");
 
             try
             {
                 // Each year counts as 416 days and each month as 32 days, so the result is a
                 // packed counter rather than true elapsed seconds. For example, 1976/01/01
                 // 00:00:00 gives 32*86400 + 86400 = 2851200.
-                lresult = (Convert.ToInt32(Tmpstr1.Substring(0, 4)) - 1976) * 416 * 24 * 3600 +
-                            Convert.ToInt32(Tmpstr1.Substring(5, 2)) * 32 * 24 * 3600 +
-                            Convert.ToInt32(Tmpstr1.Substring(8, 2)) * 24 * 3600 +
-                            Convert.ToInt32(Tmpstr1.Substring(11, 2)) * 3600 +
-                            Convert.ToInt32(Tmpstr1.Substring(14, 2)) * 60 +
-                            Convert.ToInt32(Tmpstr1.Substring(17, 2)) - 0;
+                lresult = (Convert.ToInt32(strCalDate.Substring(0, 4)) - 1976) * 416 * 24 * 3600 +
+                            Convert.ToInt32(strCalDate.Substring(5, 2)) * 32 * 24 * 3600 +
+                            Convert.ToInt32(strCalDate.Substring(8, 2)) * 24 * 3600 +
+                            Convert.ToInt32(strCalDate.Substring(11, 2)) * 3600 +
+                            Convert.ToInt32(strCalDate.Substring(14, 2)) * 60 +
+                            Convert.ToInt32(strCalDate.Substring(17, 2));
             }
             catch (Exception e)
             {
