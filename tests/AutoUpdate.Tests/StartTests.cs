@@ -48,7 +48,7 @@ namespace AutoUpdate.Tests
             Station.Reset();
             Registry.CurrentUser.OpenSubKey(RunKey, true).DeleteValue(Application.ProductName, false);
 
-            AutoUpdated window = new AutoUpdated();
+            AutoUpdated window = Station.NewWindow();
 
             Assert.Equal("Khoi dong CalvaLor-EgasSync", Station.Get<Label>(window, "lblinfo").Text);
             Assert.Equal(2, Station.Get<int>(window, "UpdateMode"));
@@ -66,7 +66,7 @@ namespace AutoUpdate.Tests
             Station.Reset();
             File.WriteAllText(Station.PathOf("Agas/TankPumpInventory/Files/updatedprogress.txt"), progress);
 
-            AutoUpdated window = new AutoUpdated();
+            AutoUpdated window = Station.NewWindow();
 
             Assert.Equal(resumed, Station.Get<bool>(window, "startupdated"));
             if (resumed)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
 using System.Reflection;
@@ -20,19 +21,38 @@ namespace AutoUpdate.Tests
         public static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
         static readonly string SampleSettings = File.ReadAllText(Path.Combine(Dir, "init.txt"));
         static SqlServerStub.TdsServer sql;
+        static readonly List<AutoUpdated> windows = new List<AutoUpdated>();
 
         public static string PathOf(string relative)
         {
             return Path.Combine(Dir, relative);
         }
 
-        /// <summary>A fresh install: the sample settings, the Agas folder with its logs, nothing downloaded.</summary>
+        /// <summary>
+        /// A fresh install: the sample settings, the Agas folder with its logs, nothing downloaded.
+        /// The windows of earlier tests are closed, or their timers would tick (and start updates)
+        /// whenever a message box pumps messages.
+        /// </summary>
         public static void Reset()
         {
+            foreach (AutoUpdated window in windows) window.Dispose();
+            windows.Clear();
             Environment.CurrentDirectory = Dir;
-            File.WriteAllText(PathOf("init.txt"), SampleSettings);
+            // Rewritten only when changed: the TCP listener's thread of an earlier window may be reading it.
+            if (File.ReadAllText(PathOf("init.txt")) != SampleSettings) File.WriteAllText(PathOf("init.txt"), SampleSettings);
             foreach (string folder in new[] { "Agas", "Agaslog", "AutoSendMail", "KTMS", "AgasApiCloud", "GaldevioDownloads" })
-                if (Directory.Exists(PathOf(folder))) Directory.Delete(PathOf(folder), true);
+                for (int attempt = 0; Directory.Exists(PathOf(folder)); attempt++)
+                {
+                    try
+                    {
+                        Directory.Delete(PathOf(folder), true);
+                    }
+                    catch (IOException) when (attempt < 50)
+                    {
+                        // the update thread of the test before may be writing its last log line
+                        System.Threading.Thread.Sleep(100);
+                    }
+                }
             Directory.CreateDirectory(PathOf("Agas/TankPumpInventory/Log"));
             Directory.CreateDirectory(PathOf("Agas/TankPumpInventory/Files"));
             File.WriteAllText(PathOf("Agas/TankPumpInventory/Log/Eventlog.dat"), "");
@@ -86,6 +106,7 @@ namespace AutoUpdate.Tests
         {
             AutoUpdated window = new AutoUpdated();
             Set(window, "startApp", false);
+            windows.Add(window);
             return window;
         }
 
